@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class ShootingRangeManager : MonoBehaviour
+{
+    public static ShootingRangeManager Instance;
+    public DemoField3D shootingRange;
+
+    void Awake()
+    {
+        Instance = this;
+        
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public static void SetCamera()
+    {
+        Instance.shootingRange.SetGalleryCamera();
+    }
+
+    public static void DisableCamera()
+    {
+        Instance.shootingRange.DisableGalleryCamera();
+    }
+
+    public static void OnSettingsUpdated()
+    {
+        Instance.shootingRange.UpdateArcherSettings();
+    }
+}
