@@ -34,6 +34,7 @@ public class KnightHitMesh : MonoBehaviour
   {
     public float arms;
     public float boots;
+    public float back;
     public float chest;
     public float gloves;
     public float helmet;
@@ -61,7 +62,6 @@ public class KnightHitMesh : MonoBehaviour
 
   void Start()
   {
-    // Includes back, which Save and Load skip; subscribe and input loops do cover it.
     armourPieces = new ArmourPiece[]{
       arms,
       boots,
@@ -87,7 +87,7 @@ public class KnightHitMesh : MonoBehaviour
 
 
   /// <summary>
-  /// Copies current thickness of each piece except back into a new settings object.
+  /// Copies current thickness of each piece into a new settings object.
   /// </summary>
   public SavedSettings Save()
   {
@@ -95,6 +95,7 @@ public class KnightHitMesh : MonoBehaviour
     {
       arms = this.arms.thickness,
       boots = this.boots.thickness,
+      back = this.back.thickness,
       chest = this.chest.thickness,
       gloves = this.gloves.thickness,
       helmet = this.helmet.thickness,
@@ -121,6 +122,7 @@ public class KnightHitMesh : MonoBehaviour
   {
     this.arms.SetArmourThickness(saved.arms);
     this.boots.SetArmourThickness(saved.boots);
+    this.back.SetArmourThickness(saved.back);
     this.chest.SetArmourThickness(saved.chest);
     this.gloves.SetArmourThickness(saved.gloves);
     this.helmet.SetArmourThickness(saved.helmet);

@@ -94,6 +94,7 @@ public class SimulationManager : MonoBehaviour
 
     public void SetupNewSimulation()
     {
+        field.Reset();
         timer = updateInterval;
         complete = false;
         active = false;
