@@ -21,11 +21,10 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture : Object
     {
