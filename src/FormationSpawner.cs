@@ -56,9 +56,10 @@ public class FormationSpawner : MonoBehaviour
 
     public void UpdateFormationDimensions()
     {
-        Follow(preview, false);
+        // ResetArchers places the formation as well as laying it out.
+        preview.SetPlacement(settings, false);
         preview.ResetArchers();
-        Follow(mirror, true);
+        mirror.SetPlacement(settings, true);
         mirror.ResetArchers();
     }
 
