@@ -126,11 +126,11 @@ public class CameraTrack : MonoBehaviour
     this.corner = new Vector3(-settings.cellWidth / 2f, 0, -settings.cellLength / 2f);
     this.centre = Vector3.Lerp(corner, corner + transform.right * this.width + transform.forward * this.length, 0.5f);
 
-    // Progress is read against the old node positions, then reapplied to the resized leg so the
-    // camera keeps its relative place.
+    // Progress is read against the old node positions, then reapplied to the resized leg so a
+    // camera moving along the track keeps its relative place.
     float progress = track.GetProgress(cam.position);
     track.UpdateDimensions(this);
-    cam.position = track.GetNewPosition(progress);
+    if (autoMove) cam.position = track.GetNewPosition(progress);
   }
 
   /// <summary>

@@ -13,7 +13,7 @@ public class CoarseCollider : MonoBehaviour
   {
     var renderers = GetComponentsInChildren<MeshRenderer>();
     // Copying the material keeps colour changes from affecting other knights using the same asset.
-    material = Instantiate(renderers[0].material);
+    material = Instantiate(renderers[0].sharedMaterial);
     tile.OnColorChange += UpdateColor;
 
     foreach (var renderer in renderers)
@@ -25,6 +25,7 @@ public class CoarseCollider : MonoBehaviour
   void OnDestroy()
   {
     tile.OnColorChange -= UpdateColor;
+    Destroy(material);
   }
 
   void UpdateColor(Color color)

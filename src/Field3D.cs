@@ -59,6 +59,8 @@ public class Field3D : MonoBehaviour {
     {
       Tile3D tile = Instantiate(tileTemplate, transform);
       tiles[x, y] = tile;
+      maxWidth = Mathf.Max(maxWidth, x + 1);
+      maxLength = Mathf.Max(maxLength, y + 1);
       tile.coords = (x, y);
       tile.UpdateTransform();
       tile.gameObject.SetActive(true);
@@ -115,7 +117,7 @@ public class Field3D : MonoBehaviour {
     {
       for (int y = 0; y < maxLength; y++)
       {
-        Destroy(tiles[x, y].gameObject);
+        if (tiles[x, y] is not null) Destroy(tiles[x, y].gameObject);
       }
     }
   }

@@ -53,9 +53,7 @@ public class FieldSettings
 
     public static FieldSettings Load(string directory)
     {
-        FileStream file = File.OpenRead(Path.Combine(directory, "settings.dat"));
-        FieldSettings settings = (FieldSettings)new BinaryFormatter().Deserialize(file);
-        file.Close();
-        return settings;
+        using FileStream file = File.OpenRead(Path.Combine(directory, "settings.dat"));
+        return (FieldSettings)new BinaryFormatter { Binder = new SaveFileBinder() }.Deserialize(file);
     }
 }

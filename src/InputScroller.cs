@@ -29,12 +29,12 @@ public class InputScroller : MonoBehaviour
 
     public void OnTextUpdated(string value)
     {
-        if (value == "")
+        if (!float.TryParse(value, out float number))
         {
             return;
         }
         scrollInput = false;
-        float scrollValue = (float.Parse(value) - minValue)/(maxValue-minValue);
+        float scrollValue = (number - minValue)/(maxValue-minValue);
         scrollbar.value = scrollValue;
         scrollInput = true;
     }
@@ -46,10 +46,10 @@ public class InputScroller : MonoBehaviour
 
     public float GetValue()
     {
-        if (inputField.text == "")
+        if (!float.TryParse(inputField.text, out float value))
         {
             return minValue;
         }
-        return float.Parse(inputField.text);
+        return value;
     }
 }

@@ -120,13 +120,11 @@ public class ResultDisplay : IGameMenu
     {
         results.Clear();
         string[] resultPaths = Directory.GetFiles(resultDirectory, "R*");
-        BinaryFormatter formatter = new BinaryFormatter();
-        FileStream resultFile;
+        BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveFileBinder() };
         foreach (string path in resultPaths)
         {
-            resultFile = File.OpenRead(path);
+            using FileStream resultFile = File.OpenRead(path);
             results.Add((Result)formatter.Deserialize(resultFile));
-            resultFile.Close();
         }
     }
 
@@ -245,6 +243,11 @@ public class ResultDisplay : IGameMenu
     public void DisplayResult()
     {
         ClearDisplay();
+        if (results.Count == 0)
+        {
+            resultLabel.text = "Simulation 0/0";
+            return;
+        }
         Result selectedResult = results[resultIndex];
         Color pixelColor;
         int surviving = selectedResult.knightData.Count;

@@ -26,13 +26,12 @@ public class ResultsUI : MonoBehaviour
     {
         results.Clear();
         string[] paths = Directory.GetFiles(resultDirectory, "R*");
-        BinaryFormatter bin = new BinaryFormatter();
+        BinaryFormatter bin = new BinaryFormatter { Binder = new SaveFileBinder() };
         foreach (string path in paths)
         {
-            FileStream stream = File.OpenRead(path);
+            using FileStream stream = File.OpenRead(path);
 
             results.Add((Result)bin.Deserialize(stream));
-            stream.Close();
         }
     }
 

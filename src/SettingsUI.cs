@@ -16,6 +16,7 @@ public class SettingsUI : MonoBehaviour
     {
         var simSettings = SimulationSettings.Instance;
         var settings = simSettings.fieldSettings;
+        updated = false;
 
         if (ValidateInt(xInput, out int value))
         {
@@ -60,7 +61,10 @@ public class SettingsUI : MonoBehaviour
             return false;
         }
 
-        value = int.Parse(text);
+        if (!int.TryParse(text, out value))
+        {
+            return false;
+        }
         updated = true;
         return true;
     }
@@ -74,7 +78,10 @@ public class SettingsUI : MonoBehaviour
             return false;
         }
 
-        value = float.Parse(text);
+        if (!float.TryParse(text, out value))
+        {
+            return false;
+        }
         updated = true;
         return true;
     }

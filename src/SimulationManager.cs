@@ -143,7 +143,7 @@ public class SimulationManager : MonoBehaviour
         GameObject formationHolder = Instantiate(archerFormation, field3D.transform);
         formationHolder.transform.position = field3D.transform.position + new Vector3(field3D.scale.x * field.width / 2, 0, field3D.scale.y * field.length + 5f);
         formationHolder.name = "Archer Formation";
-        formationHolder.transform.rotation = Quaternion.Euler(Vector3.back);
+        formationHolder.transform.rotation = Quaternion.LookRotation(Vector3.back);
         return formationHolder.GetComponent<Formation>();
     }
 

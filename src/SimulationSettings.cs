@@ -42,7 +42,10 @@ public class SimulationSettings : MonoBehaviour
     void Start()
     {
         trialsCompleted = 0;
-        displayValues = instance.gameObject.AddComponent<CellValues>();
+        if (displayValues == null)
+        {
+            displayValues = instance.gameObject.AddComponent<CellValues>();
+        }
     }
 
     public void SetDisplayConstraints(int maxWidth, int maxHeight)
@@ -112,9 +115,8 @@ public class SimulationSettings : MonoBehaviour
     public void LoadPreviousSettings(string directory)
     {
         string path = Path.Combine(directory, "settings.dat");
-        FileStream file = File.OpenRead(path);
-        FieldSettings loadedSettings = (FieldSettings)new BinaryFormatter().Deserialize(file);
-        file.Close();
+        using FileStream file = File.OpenRead(path);
+        FieldSettings loadedSettings = (FieldSettings)new BinaryFormatter { Binder = new SaveFileBinder() }.Deserialize(file);
         fieldSettings = loadedSettings;
     }
 

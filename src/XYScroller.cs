@@ -64,29 +64,32 @@ public class XYScroller : MonoBehaviour
 
     public void XScrollUpdate(string value)
     {
-        if (value == "")
+        if (!float.TryParse(value, out float number))
             return;
         scrollInput = false;
 
-        float scrollValue = (float.Parse(value) - minX) / (maxX - minX);
+        float scrollValue = (number - minX) / (maxX - minX);
         XScrollbar.value = scrollValue;
         scrollInput = true;
     }
 
     public void YTextUpdate(float value)
     {
-        value = minY + value * (maxY - minY);
-        YInput.text = value.ToString();
+        if (scrollInput)
+        {
+            value = minY + value * (maxY - minY);
+            YInput.text = value.ToString();
+        }
     }
 
     public void YScrollUpdate(string value)
     {
-        if (value == "")
+        if (!float.TryParse(value, out float number))
             return;
 
         scrollInput = false;
 
-        float scrollValue = (float.Parse(value) - minY) / (maxY - minY);
+        float scrollValue = (number - minY) / (maxY - minY);
         YScrollbar.value = scrollValue;
         scrollInput = true;
     }
@@ -94,6 +97,6 @@ public class XYScroller : MonoBehaviour
     public Vector2 GetValues()
     {
         string y = yActive ? YInput.text : "1";
-        return new Vector2(float.Parse(XInput.text), float.Parse(y));
+        return new Vector2(float.TryParse(XInput.text, out float x) ? x : minX, float.TryParse(y, out float yValue) ? yValue : minY);
     }
 }

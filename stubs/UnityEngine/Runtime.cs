@@ -15,6 +15,7 @@ namespace UnityEngine
     public class MeshRenderer : Component
     {
         public Material material { get; set; }
+        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class LineRenderer : Component

@@ -12,6 +12,7 @@ public class MenuTests : SceneTest
         Assert.Contains("text: 10;", Show("Main/Columns"));
         Assert.Contains("text: 1;", Show("Main/Repetitions"));
         Assert.Contains("text: 3;", Show("Main/Cell/Y"));
+        Assert.Same(Find<CellValues>("Simulation"), SimulationSettings.Instance.displayValues);
 
         Transform camera = Camera.main.transform;
         Vector3 before = camera.position;
@@ -41,6 +42,12 @@ public class MenuTests : SceneTest
 
         Run("type Main/Scrum 400");
         Assert.Equal(300f, FieldSettings.scrumDistanceMeters);
+
+        // past the bar's end, as X does, the field keeps what was typed
+        Run("type Main/Cell/Y 12", "type Main/Cell/X abc");
+        Assert.Contains("text: 12;", Show("Main/Cell/Y"));
+        Assert.Equal(12f, FieldSettings.cellLength);
+        Assert.Equal(new Vector2(1, 12), Find<XYScroller>("Main/Cell").GetValues());
     }
 
     [Theory]

@@ -29,6 +29,8 @@ public class SimulationTests : SceneTest
         Assert.Equal(previews, Field3D.archerFormations);
         // and the next preview with its mirror
         Assert.Equal(4, Field3D.GetComponentsInChildren<Formation>().Length);
+        // a new formation faces back towards the knights
+        Assert.Equal(0f, Vector3.Angle(Vector3.back, Find<SimulationManager>("Simulation").CreateArcherFormation().transform.forward), 2);
     }
 
     [Fact]
@@ -54,6 +56,10 @@ public class SimulationTests : SceneTest
         Assert.Equal((16, 13), (Field.width, Field.length));
         Assert.Equal(16, picture.width);
         Assert.False(Field3D.tiles[13, 20].gameObject.activeSelf);
+
+        // every tile made is destroyed, none was made at (15, 20)
+        Field3D.DestroyTiles();
+        Assert.True(Field3D.tiles[13, 20] == null && Field3D.tiles[15, 0] == null);
     }
 
     [Fact]
@@ -63,6 +69,15 @@ public class SimulationTests : SceneTest
         SimulationSettings.Instance.SaveSettings();
         FieldSettings loaded = FieldSettings.Load(SimulationSettings.Instance.saveDirectory);
         Assert.Equal((7, 3, 15, 45f), (loaded.knightFormationWidth, loaded.knightFormationDepth, loaded.scrumDistanceTiles, loaded.scrumDistanceMeters));
+
+        // a file holding something the program never saves is refused, not built
+        using (FileStream file = File.Create(Path.Combine(SimulationSettings.Instance.saveDirectory, "settings.dat")))
+        {
+#pragma warning disable SYSLIB0011
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new List<string> { "7" });
+#pragma warning restore SYSLIB0011
+        }
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => FieldSettings.Load(SimulationSettings.Instance.saveDirectory));
     }
 
     static int Regex(string text, string pattern) => System.Text.RegularExpressions.Regex.Matches(text, pattern).Count;
@@ -86,6 +101,15 @@ public class SimulationTests : SceneTest
         Run("click Results/Dead");
         Assert.Contains("Simulation 1/2", Show("Results/Label"));
         Assert.False(Active("Results/Gradient"));
+
+        // a folder with settings and no runs yet
+        string folder = Directory.GetDirectories(Application.persistentDataPath).Single();
+        Directory.CreateDirectory(folder + "_empty");
+        File.Copy(Path.Combine(folder, "settings.dat"), Path.Combine(folder + "_empty", "settings.dat"));
+        Run("click Results/Back", "click Main/ResultScreen");
+        int empty = Find<TMPro.TMP_Dropdown>("Results/Runs").options.FindIndex(option => option.text.EndsWith("_empty"));
+        Run($"choose Results/Runs {empty}", "click Results/Load");
+        Assert.Contains("Simulation 0/0", Show("Results/Label"));
 
         Run("click Results/Back");
         Assert.True(Active("Main"));
