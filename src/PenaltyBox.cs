@@ -25,27 +25,27 @@ public class PenaltyBox : MonoBehaviour
         ApplyInputY(yPenalty);
     }
 
-    private void ApplyInputX(AimPenalty yPenalty)
+    private void ApplyInputX(AimPenalty xPenalty)
     {
         if (float.TryParse(x_threshold.text, out float value))
         {
-            yPenalty.threshold = value;
+            xPenalty.threshold = value;
         }
         if (float.TryParse(x_multiplier.text, out value))
         {
-            yPenalty.multiplier = value;
+            xPenalty.multiplier = value;
         }
         if (float.TryParse(x_flat.text, out value))
         {
-            yPenalty.flatAdditivePenalty = value;
+            xPenalty.flatAdditivePenalty = value;
         }
         if (float.TryParse(x_perAdd.text, out value))
         {
-            yPenalty.perUnitAdditivePenalty = value;
+            xPenalty.perUnitAdditivePenalty = value;
         }
         if (float.TryParse(x_perMult.text, out value))
         {
-            yPenalty.perUnitMultiplier = value;
+            xPenalty.perUnitMultiplier = value;
         }
     }
 
