@@ -166,9 +166,8 @@ public class CameraTrack : MonoBehaviour
     float padX, padZ;
     if (across != 0 && up != 0)
     {
-      float pad = cornerPad;
-      padX = pad;
-      padZ = pad;
+      padX = cornerPad;
+      padZ = cornerPad;
     }
     else
     {

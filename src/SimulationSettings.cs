@@ -116,8 +116,7 @@ public class SimulationSettings : MonoBehaviour
     {
         string path = Path.Combine(directory, "settings.dat");
         using FileStream file = File.OpenRead(path);
-        FieldSettings loadedSettings = (FieldSettings)new BinaryFormatter { Binder = new SaveFileBinder() }.Deserialize(file);
-        fieldSettings = loadedSettings;
+        fieldSettings = (FieldSettings)new BinaryFormatter { Binder = new SaveFileBinder() }.Deserialize(file);
     }
 
     public float GetTimestep()
