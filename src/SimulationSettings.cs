@@ -114,9 +114,7 @@ public class SimulationSettings : MonoBehaviour
 
     public void LoadPreviousSettings(string directory)
     {
-        string path = Path.Combine(directory, "settings.dat");
-        using FileStream file = File.OpenRead(path);
-        fieldSettings = (FieldSettings)new BinaryFormatter { Binder = new SaveFileBinder() }.Deserialize(file);
+        fieldSettings = FieldSettings.Load(directory);
     }
 
     public float GetTimestep()
